@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace DockingManager
+{
+    public class UsbDeviceEqualityComparer : IEqualityComparer<UsbDevice>
+    {
+        public bool Equals(UsbDevice x, UsbDevice y)
+        {
+            if (string.IsNullOrWhiteSpace(x.PortName) || string.IsNullOrWhiteSpace(y.PortName) || 
+                !x.PortName.Contains(':') || !y.PortName.Contains(':'))
+            {
+                return false;
+            }
+            return x.PortName.Substring(0, x.PortName.IndexOf(':')).Equals(y.PortName.Substring(0, y.PortName.IndexOf(':')));
+        }
+
+        public int GetHashCode(UsbDevice obj)
+        {
+            return obj.DeviceName.GetHashCode();
+        }
+    }
+}

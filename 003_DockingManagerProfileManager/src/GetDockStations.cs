@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+namespace DockingManager.ProfileManager
+{
+    public delegate List<DockStation> GetDockStations();
+}

@@ -1,0 +1,8 @@
+namespace DockingManager.UsbOverIpManager
+{
+    internal enum UsbOverIpProvider
+    {
+        Silex,
+        UsbRedirector,
+    }
+}

@@ -1,0 +1,11 @@
+namespace DockingManager.WlanApiWrapper
+{
+    public enum ConnectResult
+    {
+        Success,
+        Failure,
+        Cancelled,
+        InvalidConnectionKey,
+        FailureWithNoAuthenticatingState
+    }
+}
