@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using System.Threading;
 using System.Globalization;
 using AutoMapper;
-using Services.Logging;
 
 namespace DockingManager
 {
@@ -470,7 +469,7 @@ namespace DockingManager
             return new DockResult
             {
                 Dock = dock,
-                Result = connectResult.Result
+                Result = (DockError)connectResult.Result
             };
         }
 
@@ -693,7 +692,7 @@ namespace DockingManager
 
         private PairingResult BeginPairing(NetworkEntry entry, PairingMethods method)
         {
-            return Mapper.Map<PairingResult>(_linkManager.BeginPairing(Mapper.Map<LinkManager.NetworkEntry>(entry), method));
+            return Mapper.Map<PairingResult>(_linkManager.BeginPairing(Mapper.Map<LinkManager.NetworkEntry>(entry), (LinkManager.PairingMethods)method));
         }
 
         public bool IsPairingNeeded(DockStation dock)
@@ -708,7 +707,7 @@ namespace DockingManager
 
         public PairingError EndPairing(ulong pairingId, object data)
         {
-            return _linkManager.EndPairing(pairingId, data);
+            return (PairingError)_linkManager.EndPairing(pairingId, data);
         }
 
         public async Task<DockStation> UnDockAllAsync(DockStation dock, bool disconnetWiFi = true)

@@ -218,7 +218,7 @@ namespace DockingManager.LinkManager
 
             try
             {
-                var connectApiResult = WlanApiWrapper.ConnectResult.Failed;
+                var connectApiResult = WlanApiWrapper.ConnectResult.Failure;
                 int retryGeneralCounter = 4, retryInvalidConnectionKeyCounter = 1;
                 DateTime connectionStartTime = DateTime.Now;
                 _managerTracer.WriteDebugLog(string.Format("ConnectAsync - Started L3 connection at {0}", connectionStartTime));
@@ -254,7 +254,7 @@ namespace DockingManager.LinkManager
 
                 switch (connectApiResult)
                 {
-                    case DockingManager.WlanApiWrapper.ConnectResult.FailedGeneral:
+                    case DockingManager.WlanApiWrapper.ConnectResult.FailureWithNoAuthenticatingState:
                         this._managerTracer.WriteErrorLog(string.Format("LinkManager.ConnectAsync: Connect to {0} failed, returning ConnectError.GeneralFailure", networkEntry.Name));
                         return new ConnectResult(ConnectError.GeneralFailure);
 
@@ -263,11 +263,11 @@ namespace DockingManager.LinkManager
                         this._wlanManager.DeleteProfile(Mapper.Map<DockingManager.WlanApiWrapper.NetworkEntry>(networkEntry));
                         return new ConnectResult(ConnectError.InvalidPairing);
 
-                    case DockingManager.WlanApiWrapper.ConnectResult.Failed:
+                    case DockingManager.WlanApiWrapper.ConnectResult.Failure:
                         this._managerTracer.WriteErrorLog(string.Format("LinkManager.ConnectAsync: Connect to {0} failed, returning ConnectResult.GeneralFailure", networkEntry.Name));
                         return new ConnectResult(ConnectError.GeneralFailure);
 
-                    case DockingManager.WlanApiWrapper.ConnectResult.Canceled:
+                    case DockingManager.WlanApiWrapper.ConnectResult.Cancelled:
                         this._managerTracer.WriteErrorLog("LinkManager.ConnectAsync canceled!");
                         return new ConnectResult(ConnectError.Canceled);
 
@@ -414,7 +414,7 @@ namespace DockingManager.LinkManager
                 }
 
                 // the passed pairing method must match the network entry supported pairing methods
-                if ((networkEntry.PairingMethods & method) == PairingMethods.NoPairingMethods)
+                if ((networkEntry.PairingMethods & method) == PairingMethods.UndefinedPairingMethods)
                 {
                     this._managerTracer.WriteErrorLog(string.Format("LinkManager.BeginPairing: Invalid pairing method provided for {0}, returning PairingResult.InvalidPairingMethod", networkEntry.Name));
                     return new PairingResult(PairingError.InvalidPairingMethod);

@@ -15,8 +15,8 @@ namespace DockingManager.ProfileManager
         private static readonly DESCryptoServiceProvider Provider = new DESCryptoServiceProvider();
         private static readonly byte[] RgbKey = Encoding.Unicode.GetBytes( "劔搄ࠬ驷" );
         private static readonly byte[] RgbIv = Encoding.Unicode.GetBytes( "链倂陙탦" );
-        private static readonly ICryptoTransform CryptoTransformerEncryptor = Provider.CreateEncryptor( RgbKey, RgbIv );
-        private static readonly ICryptoTransform CryptTransformDecryptor = Provider.CreateDecryptor( RgbKey, RgbIv );
+        private static readonly Func<ICryptoTransform> CryptoTransformerEncryptor = () => Provider.CreateEncryptor( RgbKey, RgbIv );
+        private static readonly Func<ICryptoTransform> CryptTransformDecryptor = () => Provider.CreateDecryptor( RgbKey, RgbIv );
 
 
         internal static List<Profile> LoadDataFromFile( string filePath )
@@ -96,7 +96,7 @@ namespace DockingManager.ProfileManager
             }
         }
 
-        public static void EncryptAndSerialize(string filename, List<Profile> obj, ICryptoTransform cryptoTransform)
+        public static void EncryptAndSerialize(string filename, List<Profile> obj, Func<ICryptoTransform> cryptoTransform)
         {
             int attempts = 11;
             bool succeeded = false;
@@ -106,7 +106,7 @@ namespace DockingManager.ProfileManager
                 try
                 {
                     using ( var fs = File.Open( filename, FileMode.Create, FileAccess.Write ) )
-                    using ( var cs = new CryptoStream( fs, cryptoTransform, CryptoStreamMode.Write ) )
+                    using ( var cs = new CryptoStream( fs, cryptoTransform(), CryptoStreamMode.Write ) )
                     {
                         foreach ( var profile in obj )
                         {
@@ -134,7 +134,7 @@ namespace DockingManager.ProfileManager
                 }
             } while ( --attempts > 0 );
         }
-        public static List<Profile> DecryptAndDeserialize(string filename, ICryptoTransform cryptoTransform)
+        public static List<Profile> DecryptAndDeserialize(string filename, Func<ICryptoTransform> cryptoTransform)
         {
             var profiles = new List<Profile>();
             int attempts = 11;
@@ -145,7 +145,7 @@ namespace DockingManager.ProfileManager
                 try
                 {
                     using ( var fs = File.Open( filename, FileMode.Open, FileAccess.Read ) )
-                    using ( var cs = new CryptoStream( fs, cryptoTransform, CryptoStreamMode.Read ) )
+                    using ( var cs = new CryptoStream( fs, cryptoTransform(), CryptoStreamMode.Read ) )
                     {
                         var serializer = new DataContractSerializer( typeof( List<Profile> ) );
                         profiles = (List<Profile>)serializer.ReadObject( cs );

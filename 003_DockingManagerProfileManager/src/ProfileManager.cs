@@ -225,7 +225,7 @@ namespace DockingManager.ProfileManager
                         Save(allProfiles, FilePathProfilesStorage);
                         return;
                     }
-                    throw new InstanceNotFoundException(string.Format("Profile was not found by ID :{0}", id));
+                    throw new KeyNotFoundException(string.Format("Profile was not found by ID :{0}", id));
                 }
                 catch (Exception e)
                 {
@@ -268,7 +268,7 @@ namespace DockingManager.ProfileManager
                 {
                     _managerTracer.WriteInfoLog("GetAll(DockStation) - " + dockStation.DockId);
                     var allProfiles = LoadProfilesFromFile(FilePathProfilesStorage);
-                    var foundProfiles = allProfiles.FindAll(p => p.DockId.Equals(dockStation.DockId, StringComparison.InvariantCultureIgnoreCase))
+                    var foundProfiles = allProfiles.FindAll(p => string.Equals(p.DockId, dockStation.DockId, StringComparison.InvariantCultureIgnoreCase))
                         .OrderBy(p => p.Rank).ToList();
 
                     _managerTracer.WriteInfoLog("Profiles found:" + foundProfiles.Count);

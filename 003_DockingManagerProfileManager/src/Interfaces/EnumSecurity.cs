@@ -1,0 +1,7 @@
+namespace DockingManager.Interfaces
+{
+    public enum EnumSecurity
+    {
+        None = 0
+    }
+}

@@ -1,0 +1,9 @@
+namespace DockingManager.WlanApiWrapper.PInvokes
+{
+    public enum WlanHostedNetworkState
+    {
+        Unavailable,
+        Idle,
+        Active
+    }
+}
