@@ -139,5 +139,27 @@ namespace DockingManager.Tests
                 Assert.Equal(Guid.Parse(Air.InterfaceId), manager.GetAllNetworkInterfaces().Single().Id);
             }
         }
+
+        [Fact]
+        public async Task LinkManagerPairsConnectsAndDisconnectsByDockIdOrName()
+        {
+            WriteAir();
+            using (var link = new LinkManager.LinkManager())
+            {
+                await link.ScanAsync();
+                Assert.Equal(LinkManager.PairingError.DockNotFound, link.BeginPairing("No Dock", false, LinkManager.PairingMethods.NoAuthentication).Result);
+                var pairing = link.BeginPairing("Open Dock", false, LinkManager.PairingMethods.NoAuthentication);
+                Assert.Equal(LinkManager.PairingError.Success, link.EndPairing(pairing.PairingId, null));
+
+                Assert.Equal(LinkManager.ConnectError.DockNotFound, (await link.ConnectAsync("00:00:00:00:00:00")).Result);
+                var connected = await link.ConnectAsync("00:03:7F:01:01:01");
+
+                Assert.Equal(LinkManager.ConnectError.Success, connected.Result);
+                Assert.Equal("OpenDock", connected.NetworkEntry.Name);
+                Assert.False(await link.DisconnectAsync("Secured Dock", false));
+                Assert.True(await link.DisconnectAsync("Open Dock", false));
+                Assert.False(link.GetCachedScanResults().Single(d => d.Name == "Open Dock").ChosenNetworkEntry.IsConnected);
+            }
+        }
     }
 }
