@@ -75,7 +75,8 @@ namespace DockingManager.Example
             foreach (var device in devices ?? new UsbDevice[0])
             {
                 var state = device.IsDocked ? "docked here" : device.IsBusy ? "busy" : "free";
-                Console.WriteLine($"    {device.DeviceName} {device.PortName} - {state}");
+                var port = device.PortName == null ? string.Empty : " at " + device.PortName;
+                Console.WriteLine($"    {device.DeviceName}{port}: {state}");
             }
         }
     }
