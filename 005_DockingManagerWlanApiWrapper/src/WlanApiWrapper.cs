@@ -234,8 +234,8 @@ namespace DockingManager.WlanApiWrapper
                         ReceiveLinkSpeed = adapter.ReceiveLinkSpeed,
                         TransmitLinkSpeed = adapter.TransmitLinkSpeed,
                         Metric = adapter.Ipv4Metric,
-                        Address = GetUnicastAddress(adapter.FirstUnicastAddress),
-                        Gateway = GetGatewayAddress(adapter.FirstGatewayAddress),
+                        Address = GetFirstAddress<IP_ADAPTER_UNICAST_ADDRESS>(adapter.FirstUnicastAddress, u => u.Next, u => u.Address),
+                        Gateway = GetFirstAddress<IP_ADAPTER_GATEWAY_ADDRESS>(adapter.FirstGatewayAddress, g => g.Next, g => g.Address),
                         Is11Ad = IsConnectedOver11Ad(id),
                         NetworkInterfaceType = (NetworkInterfaceType)adapter.IfType
                     });
@@ -389,32 +389,20 @@ namespace DockingManager.WlanApiWrapper
             return new IPAddress(sockAddr.sa_data.Skip(2).Take(4).ToArray());
         }
 
-        private static IPAddress GetUnicastAddress(IntPtr first)
+        /// <summary>
+        /// The first IPv4 address of an IP Helper address list (unicast or gateway nodes).
+        /// </summary>
+        private static IPAddress GetFirstAddress<T>(IntPtr first, Func<T, IntPtr> next, Func<T, SOCKET_ADDRESS> address)
         {
-            for (var next = first; next != IntPtr.Zero;)
+            for (var node = first; node != IntPtr.Zero;)
             {
-                var unicast = (IP_ADAPTER_UNICAST_ADDRESS)Marshal.PtrToStructure(next, typeof(IP_ADAPTER_UNICAST_ADDRESS));
-                var address = GetSocketAddress(unicast.Address);
-                if (address != null)
+                var item = (T)Marshal.PtrToStructure(node, typeof(T));
+                var ipAddress = GetSocketAddress(address(item));
+                if (ipAddress != null)
                 {
-                    return address;
+                    return ipAddress;
                 }
-                next = unicast.Next;
-            }
-            return null;
-        }
-
-        private static IPAddress GetGatewayAddress(IntPtr first)
-        {
-            for (var next = first; next != IntPtr.Zero;)
-            {
-                var gateway = (IP_ADAPTER_GATEWAY_ADDRESS)Marshal.PtrToStructure(next, typeof(IP_ADAPTER_GATEWAY_ADDRESS));
-                var address = GetSocketAddress(gateway.Address);
-                if (address != null)
-                {
-                    return address;
-                }
-                next = gateway.Next;
+                node = next(item);
             }
             return null;
         }
