@@ -107,7 +107,7 @@ namespace DockingManager.Tests
         {
             Store("kept", "Desk", "ID-1", 1);
             var bytes = File.ReadAllBytes(_manager.FilePathProfilesStorage);
-            File.WriteAllBytes(_manager.FilePathProfilesStorage, bytes.Take(bytes.Length - 8).Concat(new byte[8]).ToArray());
+            File.WriteAllBytes(_manager.FilePathProfilesStorage, new byte[bytes.Length]);
 
             Assert.Equal("kept", _manager.GetAll().Single().ProfileName);
             Assert.Equal(bytes, File.ReadAllBytes(_manager.FilePathProfilesStorage));
