@@ -16,10 +16,13 @@ namespace DockingManager.Tests
         public const string PcIp = "127.0.0.2";
         public const string DockIp = "127.0.0.1";
 
-        private readonly List<string> _lines = new List<string>
+        private readonly List<string> _lines = new List<string>();
+
+        /// <param name="pcIp">0.0.0.0: the connected adapter has no address yet; the same for the dock's.</param>
+        public Air(string pcIp = PcIp, string dockIp = DockIp)
         {
-            $"interface {InterfaceId} {PcIp} {DockIp} Test WiGig Adapter"
-        };
+            _lines.Add($"interface {InterfaceId} {pcIp} {dockIp} Test WiGig Adapter");
+        }
 
         public Air Bss(string ssid, string bssid, int frequency, string key, string ies)
         {
@@ -81,9 +84,9 @@ namespace DockingManager.Tests
             return Hex(new[] { (byte)0, (byte)ssid.Length }.Concat(Encoding.ASCII.GetBytes(ssid)));
         }
 
-        public static DockDevicesInfo Slot(ushort vid, ushort pid, string holder = "0.0.0.0")
+        public static DockDevicesInfo Slot(ushort vid, ushort pid, string holder = "0.0.0.0", byte cid = 3)
         {
-            return new DockDevicesInfo { Vid = vid, Pid = pid, Cid = 3, InUseByWhom = System.Net.IPAddress.Parse(holder).GetAddressBytes() };
+            return new DockDevicesInfo { Vid = vid, Pid = pid, Cid = cid, InUseByWhom = System.Net.IPAddress.Parse(holder).GetAddressBytes() };
         }
 
         private static byte[] Fixed(string text, int size)

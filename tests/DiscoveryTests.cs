@@ -12,7 +12,7 @@ namespace DockingManager.Tests
             new Air()
                 .Bss("OldDock", "00:03:7f:00:00:01", 5180, null,
                     Air.DockIe(1, "Old Dock", new byte[] { 1, 2, 3, 4, 5, 6 },
-                        Air.Slot(0x045e, 0x00cb), Air.Slot(0x17e9, 0x9999, "127.0.0.9"), Air.Slot(0x045e, 0x9999), Air.Slot(0x1234, 0x0001)))
+                        Air.Slot(0x045e, 0x00cb), Air.Slot(0x17e9, 0x9999, "127.0.0.9"), Air.Slot(0x045e, 0x9999), Air.Slot(0x1234, 0x0001, cid: 0xEF)))
                 .Bss("NewDock60", "00:03:7f:00:00:02", 60480, "secret",
                     Air.DockIe(2, "New Dock", new byte[] { 0xA, 0xB, 0xC, 0xD, 0xE, 0xF }, Air.Slot(0x046d, 0x0825)))
                 .Bss("NewDock5", "00:03:7f:00:00:03", 5745, "secret",
@@ -29,6 +29,7 @@ namespace DockingManager.Tests
                 Assert.Equal(new[] { "Basic Optical Mouse v2.0 (Microsoft Corp.)", "Video adapter (DisplayLink)", "USB Device (Microsoft Corp.)", "USB Device (Unknown)" },
                     oldDock.Devices.Select(d => d.DeviceName));
                 Assert.Equal(new[] { false, true, false, false }, oldDock.Devices.Select(d => d.IsBusy));
+                Assert.Equal(UsbDeviceClass.Miscellaneous, oldDock.Devices[3].Class);
                 var newDock = docks.Single(d => d.Name == "New Dock");
                 Assert.Equal("0A:0B:0C:0D:0E:0F", newDock.DockId);
                 Assert.Equal(2, newDock.NetworkEntries.Count);

@@ -152,9 +152,13 @@ namespace DockingManager.Tests
                 Assert.Equal(LinkManager.PairingError.Success, link.EndPairing(pairing.PairingId, null));
 
                 Assert.Equal(LinkManager.ConnectError.DockNotFound, (await link.ConnectAsync("00:00:00:00:00:00")).Result);
+                var l3Connected = new System.Threading.CountdownEvent(2);
+                link.L3Connected += (s, e) => l3Connected.Signal();
+                link.L3Connected += (s, e) => l3Connected.Signal();
                 var connected = await link.ConnectAsync("00:03:7F:01:01:01");
 
                 Assert.Equal(LinkManager.ConnectError.Success, connected.Result);
+                Assert.True(l3Connected.Wait(5000));
                 Assert.Equal("OpenDock", connected.NetworkEntry.Name);
                 Assert.False(await link.DisconnectAsync("Secured Dock", false));
                 Assert.True(await link.DisconnectAsync("Open Dock", false));

@@ -103,6 +103,32 @@ namespace DockingManager.Tests
         }
 
         [Fact]
+        public void UnconfiguredDockGetsNoProfileFromItsFlags()
+        {
+            _manager.DefaultDockStationName = "Unconfigured";
+            var dock = Station("Unconfigured", "ID-9");
+
+            _manager.UpdateHotPlug(dock, false);
+            _manager.UpdateIsDocking(dock, true);
+            _manager.UpdateIsUnDocking(dock, true);
+
+            Assert.Empty(_manager.GetAll());
+        }
+
+        [Fact]
+        public void FailedWriteIsReportedAndKeepsTheStoredProfiles()
+        {
+            Store("kept", "Desk", "ID-1", 1);
+            var backup = _manager.FilePathProfilesStorage + "_tmp";
+            File.Delete(backup);
+            Directory.CreateDirectory(backup);
+
+            Assert.Throws<IOException>(() => _manager.Update(Station("Hall", "ID-2")));
+
+            Assert.Equal("kept", _manager.GetAll().Single().ProfileName);
+        }
+
+        [Fact]
         public void CorruptedProfileFileIsRestoredFromItsBackup()
         {
             Store("kept", "Desk", "ID-1", 1);

@@ -45,6 +45,9 @@ namespace DockingManager.Tests
                 Assert.Equal("Desk", fromDock.ProfileName);
                 Assert.True(fromDock.IsEnabledAutoDock);
                 Assert.Empty(manager.GetAllDockProfiles());
+
+                manager.UpdateDockProfile(new List<Profile> { fromDock, manager.CreateDockProfile(Dock("Hall", 2)) });
+                Assert.Equal(new[] { "Desk", "Hall" }, manager.GetAllDockProfiles().Select(p => p.ProfileName).OrderBy(n => n));
             }
         }
 

@@ -9,9 +9,9 @@ namespace DockingManager.Tests
         private const string Other = "127.0.0.9";
 
         /// <summary>A dock with a mouse and a network adapter free and a camera held by another PC.</summary>
-        private static void WriteAir(bool withBusyDevice = true, string serverIp = Air.DockIp)
+        private static void WriteAir(bool withBusyDevice = true, string serverIp = Air.DockIp, string pcIp = Air.PcIp, string dockIp = Air.DockIp)
         {
-            var air = new Air()
+            var air = new Air(pcIp, dockIp)
                 .Bss("UsbDock", "00:03:7f:05:05:05", 60480, null, Air.DockIe(2, "Usb Dock", new byte[] { 5, 5, 5, 5, 5, 5 },
                     Air.Slot(0x045e, 0x00cb), Air.Slot(0x0bda, 0x8153), Air.Slot(0x046d, 0x0825, withBusyDevice ? Other : "0.0.0.0")))
                 .Server(serverIp)
@@ -46,6 +46,30 @@ namespace DockingManager.Tests
                 Assert.Equal(new[] { false, false, true }, devices.Select(d => d.IsBusy));
                 Assert.Equal(UsbDeviceStatus.Connected, devices[0].UsbDeviceStatus);
                 Assert.Equal("USB\\VID_045E&PID_00CB\\1-1", devices[0].InstanceId);
+                var samePort = new UsbDevice { PortName = "1-1:1.1", DeviceName = "USB Keyboard" };
+                Assert.Single(new[] { devices[0], samePort }.Distinct(new UsbDeviceEqualityComparer()));
+            }
+        }
+
+        [Fact]
+        public async Task ConnectedAdapterWithoutAnAddressYet()
+        {
+            WriteAir(pcIp: "0.0.0.0");
+            using (var manager = Air.Manager())
+            {
+                var dock = await Connect(manager);
+
+                Assert.Equal(new[] { false, false, true }, dock.Devices.Select(d => d.IsBusy));
+            }
+
+            WriteAir(pcIp: "0.0.0.0", dockIp: "0.0.0.0");
+            using (var manager = Air.Manager())
+            {
+                var dock = await Connect(manager);
+
+                await manager.UnDockAllAsync(dock, true);
+
+                Assert.False((await manager.DiscoverDocksAsync()).Single().ChosenNetworkEntry.IsConnected);
             }
         }
 

@@ -203,18 +203,20 @@ namespace DockingManager
             {
                 try
                 {
-                    var pingSender = new System.Net.NetworkInformation.Ping();
-                    var options = new System.Net.NetworkInformation.PingOptions
+                    using (var pingSender = new System.Net.NetworkInformation.Ping())
                     {
-                        DontFragment = true,
-                        Ttl = 128
-                    };
-                    var data = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
-                    var buffer = System.Text.Encoding.ASCII.GetBytes(data);
-                    const int timeout = 120;
-                    var reply = pingSender.Send(ip, timeout, buffer, options);
-                    pingResult = reply.Status == System.Net.NetworkInformation.IPStatus.Success;
-                    _managerTracer.WriteDebugLog($"Try #{++counter} to ping {ip} result: {reply.Status}");
+                        var options = new System.Net.NetworkInformation.PingOptions
+                        {
+                            DontFragment = true,
+                            Ttl = 128
+                        };
+                        var data = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
+                        var buffer = System.Text.Encoding.ASCII.GetBytes(data);
+                        const int timeout = 120;
+                        var reply = pingSender.Send(ip, timeout, buffer, options);
+                        pingResult = reply.Status == System.Net.NetworkInformation.IPStatus.Success;
+                        _managerTracer.WriteDebugLog($"Try #{++counter} to ping {ip} result: {reply.Status}");
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -358,7 +360,7 @@ namespace DockingManager
 
                 foreach (var device in devicesFromServer.Where(d => !d.LocalIp.Equals(new IPAddress(0))))
                 {
-                    if (!listOfActiveClientsToDock.Any(ip => ip.Equals(device.LocalIp)))
+                    if (!listOfActiveClientsToDock.Any(ip => ip != null && ip.Equals(device.LocalIp)))
                     {
                         device.IsBusy = true;   // the device is busy somewhere, but I don't know where.
                     }
@@ -726,7 +728,7 @@ namespace DockingManager
                 }
 
                 var adapter = await GetAdapterIpInfoAsync(foundDockInfo.ChosenNetworkEntry.InterfaceId);
-                var server = _dockingManager.GetServer(adapter.DockIp);
+                var server = _dockingManager.GetServer(adapter?.DockIp);
                 if (server != null)
                 {
                     _managerTracer.WriteDebugLog("UnDockAllAsync - Found USB Server: " + server.HostName);

@@ -72,7 +72,7 @@ namespace DockingManager
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Id.GetHashCode();
         }
     }
 }

@@ -20,7 +20,7 @@ namespace DockingManager
         BillBoardDevice          = 0x11,
         DiagnosticDevice         = 0xDC,
         WirelessController       = 0xE0,
-        Miscellaneous            = 0xEE,
+        Miscellaneous            = 0xEF,
         ApplicationSpecific      = 0xFE,
         VendorSpecific           = 0xFF,
     };

@@ -17,7 +17,7 @@ namespace DockingManager
 
         public int GetHashCode(UsbDevice obj)
         {
-            return obj.DeviceName.GetHashCode();
+            return string.IsNullOrWhiteSpace(obj.PortName) || !obj.PortName.Contains(':') ? 0 : obj.PortName.Substring(0, obj.PortName.IndexOf(':')).GetHashCode();
         }
     }
 }

@@ -85,7 +85,8 @@ namespace DockingManager.LinkManager
             var eventCopy = this.L3Connected;
             if (eventCopy != null)
             {
-                eventCopy.BeginInvoke(this, Mapper.Map<NetworkEntry>(e.RemoteBss), null, null);
+                var entry = Mapper.Map<NetworkEntry>(e.RemoteBss);
+                Task.Run(() => eventCopy(this, entry)).ContinueWith(t => _managerTracer.WriteErrorLog("L3Connected handler failed: " + t.Exception), TaskContinuationOptions.OnlyOnFaulted);
             }
         }
 
@@ -404,9 +405,6 @@ namespace DockingManager.LinkManager
                 // generate a new id for the pairing
                 ulong pairingId = (System.UInt64)System.Guid.NewGuid().GetHashCode();
 
-                // add id to dictionary
-                this._pairings.Add(pairingId, networkEntry);
-
                 if (this._wlanManager.IsProfileExists(networkEntry.Name, networkEntry.InterfaceId, networkEntry.IsSecured))
                 {
                     this._managerTracer.WriteDebugLog(string.Format("LinkManager.BeginPairing: Network profile already exists for {0}, returning PairingResult.NoPairingIsNeeded", networkEntry.Name));
@@ -419,6 +417,9 @@ namespace DockingManager.LinkManager
                     this._managerTracer.WriteErrorLog(string.Format("LinkManager.BeginPairing: Invalid pairing method provided for {0}, returning PairingResult.InvalidPairingMethod", networkEntry.Name));
                     return new PairingResult(PairingError.InvalidPairingMethod);
                 }
+
+                // add id to dictionary
+                this._pairings.Add(pairingId, networkEntry);
 
                 bool secured = method == PairingMethods.Passphrase || method == PairingMethods.PinEntry;
 
@@ -482,11 +483,11 @@ namespace DockingManager.LinkManager
             {
                 if ((i + 7 < iesBytes.Length)
                     && (iesBytes[i] == 0xDD)
-                    && (iesBytes[i + 1] <= iesBytes.Length - i - 1)
+                    && (iesBytes[i + 1] <= iesBytes.Length - i - 2)
                     && (iesBytes[i + 2] == 00) && (iesBytes[i + 3] == 0x03) && (iesBytes[i + 4] == 0x7f) && (iesBytes[i + 5] == 0x05))
                 {
                     // match found! we are at the beginning of the vendor information element
-                    byte[] ieBytes = new byte[iesBytes[i + 1]];
+                    byte[] ieBytes = new byte[iesBytes[i + 1] + 2];
                     Array.Copy(iesBytes, i, ieBytes, 0, ieBytes.Length);
                     Ieee80211IeAthDockSvc ieUnknwonDockStructe = new Ieee80211IeAthDockSvc();
 

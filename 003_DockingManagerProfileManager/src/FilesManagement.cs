@@ -122,6 +122,10 @@ namespace DockingManager.ProfileManager
                     fileAccessControl.AddAccessRule( new FileSystemAccessRule( "Everyone", FileSystemRights.Modify, AccessControlType.Allow ) );
                     File.SetAccessControl( filename, fileAccessControl );
                 }
+                catch (PlatformNotSupportedException)
+                {
+                    // granting Modify to Everyone is Windows-only; the file is written
+                }
                 catch (Exception)
                 {
                     succeeded = false;
@@ -133,6 +137,11 @@ namespace DockingManager.ProfileManager
                     break;
                 }
             } while ( --attempts > 0 );
+
+            if ( !succeeded )
+            {
+                throw new IOException( "Failed to write the profiles file " + filename );
+            }
         }
         public static List<Profile> DecryptAndDeserialize(string filename, Func<ICryptoTransform> cryptoTransform)
         {

@@ -57,6 +57,7 @@ namespace DockingManager.ProfileManager
             IsUnDocking = copyInstance.IsUnDocking;
             ProximityRange = copyInstance.ProximityRange;
             IsProximityEnabled = copyInstance.IsProximityEnabled;
+            IsFavorited = copyInstance.IsFavorited;
         }
 
 
@@ -118,7 +119,7 @@ namespace DockingManager.ProfileManager
             : this()
         {
             IsEnabledAutoDock = true;
-            Id = new Guid();
+            Id = Guid.NewGuid();
             if (dockStation != null)
             {
                 DockId = dockStation.DockId;
@@ -216,7 +217,7 @@ namespace DockingManager.ProfileManager
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Id.GetHashCode();
         }
     }
 }

@@ -196,7 +196,7 @@ namespace DockingManager.ProfileManager
                 }
 
             }
-            catch (Exception e) { _managerTracer.WriteErrorLog(string.Format(" {0}", e)); }
+            catch (Exception e) { _managerTracer.WriteErrorLog(string.Format(" {0}", e)); throw; }
         }
 
   
@@ -227,7 +227,7 @@ namespace DockingManager.ProfileManager
                     }
                     throw new KeyNotFoundException(string.Format("Profile was not found by ID :{0}", id));
                 }
-                catch (Exception e)
+                catch (KeyNotFoundException e)
                 {
                     _managerTracer.WriteErrorLog(string.Format("Failed to delete Profile: {0}", e.Message));
                 }
@@ -391,7 +391,7 @@ namespace DockingManager.ProfileManager
         {
             try
             {
-                if (dock == null) return;
+                if (dock == null || IsDockUnconfigured(dock)) return;
                 var profile = GetManualConnectCandidate(dock);
                 if (profile == null)
                 {
@@ -418,7 +418,7 @@ namespace DockingManager.ProfileManager
         {
             try
             {
-                if (dock == null) return;
+                if (dock == null || IsDockUnconfigured(dock)) return;
                 var profile = GetManualConnectCandidate(dock);
                 if (profile == null)
                 {
@@ -449,7 +449,7 @@ namespace DockingManager.ProfileManager
         {
             try
             {
-                if (dock == null) return;
+                if (dock == null || IsDockUnconfigured(dock)) return;
                 var profile = GetManualConnectCandidate(dock);
                 if (profile == null)
                 {
@@ -652,7 +652,7 @@ namespace DockingManager.ProfileManager
         }
         private static int GetRank(ICollection<Profile> allProfiles)
         {
-            var result = allProfiles.Count > 0 ? allProfiles.Max(p => p.Rank) : 0;
+            var result = allProfiles.Count > 0 ? allProfiles.Max(p => p.Rank) + 1 : 0;
             return result;
         }
 
@@ -746,6 +746,8 @@ namespace DockingManager.ProfileManager
             catch (Exception e)
             {
                 _managerTracer.WriteErrorLog("Failed to Save profiles to file: " + e.Message);
+                // granting Modify to Everyone after the file is written is Windows-only
+                if (!(e is PlatformNotSupportedException)) throw;
             }
         }
 

@@ -23,7 +23,7 @@ namespace DockingManager.UsbOverIpManager
         BillBoardDevice = 0x11,
         DiagnosticDevice = 0xDC,
         WirelessController = 0xE0,
-        Miscellaneous = 0xEE,
+        Miscellaneous = 0xEF,
         ApplicationSpecific = 0xFE,
         VendorSpecific = 0xFF
     }

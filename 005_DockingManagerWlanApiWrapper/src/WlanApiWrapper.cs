@@ -30,13 +30,13 @@ namespace DockingManager.WlanApiWrapper
         private const uint AcmDisconnecting = 20;
         private const uint AcmDisconnected = 21;
         private const uint MsmAuthenticating = 3;
-        private const uint MsmRoamingStart = 7;
+        private const uint MsmRoamingStart = 5;
         private const uint ReasonSuccess = 0;
         private const uint ReasonMsmSecCancelled = 0x48011;
         private const uint ReasonPskMismatchSuspected = 0x48014;
         private const uint ConnectionModeProfile = 0;
         private const ushort CapabilityPrivacy = 0x10;
-        private const uint Dot11PhyTypeDmg = 11;
+        private const uint Dot11PhyTypeDmg = 9;
         private const int ScanTimeoutMs = 4000;
 
         public event EventHandler<ConnectedEventArgs> Connected;

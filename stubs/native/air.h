@@ -6,6 +6,7 @@
  *   server <ip> <host-name> <machine-type> <mac>
  *   device <port-name> <vid-hex> <pid-hex> <class> <location> <holder-ip> <name...>
  * A device line belongs to the server line above it; holder-ip 0.0.0.0 is a free device.
+ * A pc-ip or dock-ip of 0.0.0.0 is an address the connected adapter has not got yet.
  */
 #ifndef AIR_H
 #define AIR_H

@@ -32,7 +32,7 @@
 #define MSM_ASSOCIATING 1
 #define MSM_ASSOCIATED 2
 #define MSM_AUTHENTICATING 3
-#define MSM_CONNECTED 6
+#define MSM_CONNECTED 4
 #define REASON_NETWORK_NOT_AVAILABLE 0x28001
 #define REASON_SECURITY_MISMATCH 0x28006
 #define REASON_PSK_MISMATCH_SUSPECTED 0x48014
@@ -166,7 +166,8 @@ typedef struct {
     uint32_t ConnectionType, TunnelType;
     SOCKET_ADDRESS Dhcpv6Server;
     unsigned char Dhcpv6ClientDuid[130];
-    uint32_t Dhcpv6ClientDuidLength, Dhcpv6Iaid, FirstDnsSuffix;
+    uint32_t Dhcpv6ClientDuidLength, Dhcpv6Iaid;
+    void *FirstDnsSuffix;
 } IP_ADAPTER_ADDRESSES;
 
 typedef struct {
@@ -377,7 +378,7 @@ uint32_t WlanGetNetworkBssList(void *handle, const unsigned char *guid, void *ss
         memcpy(e->dot11Ssid.ucSSID, b->ssid, e->dot11Ssid.uSSIDLength);
         memcpy(e->dot11Bssid, b->bssid, 6);
         e->dot11BssType = 1;
-        e->dot11BssPhyType = b->frequency_mhz >= 57000 ? 11 : 7;
+        e->dot11BssPhyType = b->frequency_mhz >= 57000 ? 9 : 7;
         e->lRssi = -50;
         e->uLinkQuality = 80;
         e->bInRegDomain = 1;
@@ -412,7 +413,7 @@ uint32_t WlanQueryInterface(void *handle, const unsigned char *guid, uint32_t op
     memcpy(a->wlanAssociationAttributes.dot11Ssid.ucSSID, b->ssid, strlen(b->ssid));
     a->wlanAssociationAttributes.dot11BssType = 1;
     memcpy(a->wlanAssociationAttributes.dot11Bssid, b->bssid, 6);
-    a->wlanAssociationAttributes.dot11PhyType = b->frequency_mhz >= 57000 ? 11 : 7;
+    a->wlanAssociationAttributes.dot11PhyType = b->frequency_mhz >= 57000 ? 9 : 7;
     a->wlanAssociationAttributes.wlanSignalQuality = 80;
     a->wlanSecurityAttributes.bSecurityEnabled = b->secured;
     a->wlanSecurityAttributes.dot11AuthAlgorithm = b->secured ? 7 : 1;
@@ -606,15 +607,17 @@ uint32_t GetAdaptersAddresses(uint32_t family, uint32_t flags, void *reserved, I
     if (connected) {
         air_bss *b = &the_air.bss[connected_bss];
         a->TransmitLinkSpeed = a->ReceiveLinkSpeed = b->frequency_mhz >= 57000 ? 4620000000ULL : 866700000ULL;
-        addresses[0].sa_family = 2;
-        memcpy(addresses[0].sa_data + 2, &the_air.pc_ip, 4);
-        unicast->Alignment = sizeof(*unicast);
-        unicast->Address.lpSockAddr = &addresses[0];
-        unicast->Address.iSockaddrLength = 16;
-        unicast->DadState = 4;
-        unicast->OnLinkPrefixLength = 8;
-        a->FirstUnicastAddress = unicast;
-        if (flags & 0x0080) {
+        if (the_air.pc_ip) {
+            addresses[0].sa_family = 2;
+            memcpy(addresses[0].sa_data + 2, &the_air.pc_ip, 4);
+            unicast->Alignment = sizeof(*unicast);
+            unicast->Address.lpSockAddr = &addresses[0];
+            unicast->Address.iSockaddrLength = 16;
+            unicast->DadState = 4;
+            unicast->OnLinkPrefixLength = 8;
+            a->FirstUnicastAddress = unicast;
+        }
+        if ((flags & 0x0080) && the_air.dock_ip) {
             addresses[1].sa_family = 2;
             memcpy(addresses[1].sa_data + 2, &the_air.dock_ip, 4);
             gateway->Alignment = sizeof(*gateway);

@@ -47,6 +47,6 @@ namespace DockingManager.WlanApiWrapper.PInvokes
         public Byte[] Dhcpv6ClientDuid;
         public UInt32 Dhcpv6ClientDuidLength;
         public UInt32 Dhcpv6Iaid;
-        public UInt32 FirstDnsSuffix;
+        public IntPtr FirstDnsSuffix;
     }
 }

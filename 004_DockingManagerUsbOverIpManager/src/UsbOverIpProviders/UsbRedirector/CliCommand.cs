@@ -43,6 +43,7 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.UsbRedirector
             }
 
             _managerTracer.WriteDebugLog($"CliCommand: {_pathToCli} {_arguments}");
+            _process?.Dispose();
             _process = Process.Start(new ProcessStartInfo(_pathToCli, _arguments)
             {
                 UseShellExecute = false,

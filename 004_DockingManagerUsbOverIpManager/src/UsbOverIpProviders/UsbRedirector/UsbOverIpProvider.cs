@@ -49,6 +49,7 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.UsbRedirector
             {
                 var output = cmd.Run();
                 _managerTracer.WriteDebugLog($"UsbOverIpWrapper.Dock to IP dock: addserver command returned: {(output.Result == CommandResult.Success ? output.Output : output.Result.ToString())}");
+                if (output.Result != CommandResult.Success) return false;
             }
 
             _managerTracer.WriteDebugLog("UsbOverIpWrapper.Dock to IP dock: Sending autoconnect on command");
@@ -57,6 +58,7 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.UsbRedirector
             {
                 var output = cmd.Run();
                 _managerTracer.WriteDebugLog($"UsbOverIpWrapper.Dock to IP dock: autonnect on command returned: {(output.Result == CommandResult.Success ? output.Output : output.Result.ToString())}");
+                if (output.Result != CommandResult.Success) return false;
             }
 
 #endregion
