@@ -119,7 +119,7 @@ namespace DockingManager.LinkManager
         /// </remarks>
         public DockStation[] GetCachedScanResults()
         {
-            return GetDockStationsFromNetworkEntries(this._wlanManager.GetCashedScanResults());
+            return GetDockStationsFromNetworkEntries(this._wlanManager.GetCachedScanResults());
         }
 
         private DockStation[] GetDockStationsFromNetworkEntries(DockingManager.WlanApiWrapper.NetworkEntry[] networkEntries)
@@ -489,14 +489,14 @@ namespace DockingManager.LinkManager
                     // match found! we are at the beginning of the vendor information element
                     byte[] ieBytes = new byte[iesBytes[i + 1] + 2];
                     Array.Copy(iesBytes, i, ieBytes, 0, ieBytes.Length);
-                    Ieee80211IeAthDockSvc ieUnknwonDockStructe = new Ieee80211IeAthDockSvc();
+                    Ieee80211IeAthDockSvc ieDockStructure = new Ieee80211IeAthDockSvc();
 
                     if (iesBytes[i + 7] > 1)
                     {
                         // we can try deserialize it to the new Ieee80211IeAthDockSvc
                         try
                         {
-                            ieUnknwonDockStructe = MarshalByteArrayToStruct<Ieee80211IeAthDockSvc>(ieBytes);
+                            ieDockStructure = MarshalByteArrayToStruct<Ieee80211IeAthDockSvc>(ieBytes);
                         }
                         catch(Exception e)
                         {
@@ -504,7 +504,7 @@ namespace DockingManager.LinkManager
                             continue;
                         }
 
-                        return ieUnknwonDockStructe;
+                        return ieDockStructure;
                     }
                     else
                     {
@@ -513,7 +513,7 @@ namespace DockingManager.LinkManager
                         try
                         {
                             ieOldStructure = MarshalByteArrayToStruct<Ieee80211IeAthDockSvcOld>(ieBytes);
-                            ieUnknwonDockStructe = new Ieee80211IeAthDockSvc(ieOldStructure);
+                            ieDockStructure = new Ieee80211IeAthDockSvc(ieOldStructure);
                         }
                         catch(Exception e)
                         {
@@ -522,7 +522,7 @@ namespace DockingManager.LinkManager
                         }
                     }
 
-                    return ieUnknwonDockStructe;
+                    return ieDockStructure;
                 }
             }
 

@@ -11,7 +11,7 @@ namespace DockingManager.UsbOverIpManager
     {
         private readonly object _dockLocker = new object();
         private readonly Tracer _managerTracer;
-        private IUsbOverIpProvider _usbOverIpWrapper;
+        private IUsbOverIpProvider _usbOverIpProvider;
         private Task<bool> _dockingTask;
         private Task<bool> _unDockingTask;
 
@@ -20,14 +20,14 @@ namespace DockingManager.UsbOverIpManager
             this._managerTracer = new Tracer("UsbOverIpManager");
             try
             {
-                this._usbOverIpWrapper = UsbOverIpProviderFactory.GetUsbOverIpProvider(this._managerTracer);
+                this._usbOverIpProvider = UsbOverIpProviderFactory.GetUsbOverIpProvider(this._managerTracer);
                 string path = Environment.GetEnvironmentVariable("PATH");
 
 
-                if (this._usbOverIpWrapper != null)
+                if (this._usbOverIpProvider != null)
                 {
                     this._managerTracer.WriteDebugLog(String.Format("UsbOverIpManager is using {0}",
-                        this._usbOverIpWrapper.GetType().Namespace));
+                        this._usbOverIpProvider.GetType().Namespace));
                 }
             }
             catch (Exception e)
@@ -67,9 +67,9 @@ namespace DockingManager.UsbOverIpManager
                     return (false);
                 }
 
-                if (this._usbOverIpWrapper != null)
+                if (this._usbOverIpProvider != null)
                 {
-                    return (this._usbOverIpWrapper.ConnectDevice(info.DockIp, device));
+                    return (this._usbOverIpProvider.ConnectDevice(info.DockIp, device));
                 }
 
                 this._managerTracer.WriteWarningLog(
@@ -88,9 +88,9 @@ namespace DockingManager.UsbOverIpManager
                     return (false);
                 }
 
-                if (this._usbOverIpWrapper != null)
+                if (this._usbOverIpProvider != null)
                 {
-                    return (this._usbOverIpWrapper.ConnectDevice(server, device));
+                    return (this._usbOverIpProvider.ConnectDevice(server, device));
                 }
 
                 this._managerTracer.WriteWarningLog(
@@ -166,9 +166,9 @@ namespace DockingManager.UsbOverIpManager
                     return (true);
                 }
 
-                if (this._usbOverIpWrapper != null)
+                if (this._usbOverIpProvider != null)
                 {
-                    return (this._usbOverIpWrapper.DisonnectDevice(info.DockIp, device));
+                    return (this._usbOverIpProvider.DisconnectDevice(info.DockIp, device));
                 }
 
                 this._managerTracer.WriteWarningLog(
@@ -187,9 +187,9 @@ namespace DockingManager.UsbOverIpManager
                     return (true);
                 }
 
-                if (this._usbOverIpWrapper != null)
+                if (this._usbOverIpProvider != null)
                 {
-                    return (this._usbOverIpWrapper.DisonnectDevice(server, device));
+                    return (this._usbOverIpProvider.DisconnectDevice(server, device));
                 }
 
                 this._managerTracer.WriteWarningLog(
@@ -205,9 +205,9 @@ namespace DockingManager.UsbOverIpManager
                 return (null);
             }
 
-            if (this._usbOverIpWrapper != null)
+            if (this._usbOverIpProvider != null)
             {
-                return (this._usbOverIpWrapper.GetDevices(info.DockIp));
+                return (this._usbOverIpProvider.GetDevices(info.DockIp));
             }
 
             return (null);
@@ -215,9 +215,9 @@ namespace DockingManager.UsbOverIpManager
 
         public UsbDevice[] GetDevices(UsbServer server)
         {
-            if (this._usbOverIpWrapper != null)
+            if (this._usbOverIpProvider != null)
             {
-                return (this._usbOverIpWrapper.GetDevices(server));
+                return (this._usbOverIpProvider.GetDevices(server));
             }
 
             return (null);
@@ -230,9 +230,9 @@ namespace DockingManager.UsbOverIpManager
                 return (null);
             }
 
-            if (this._usbOverIpWrapper != null)
+            if (this._usbOverIpProvider != null)
             {
-                return (this._usbOverIpWrapper.GetServer(dockIp));
+                return (this._usbOverIpProvider.GetServer(dockIp));
             }
 
             return (null);

@@ -96,7 +96,7 @@ namespace DockingManager.WlanApiWrapper
             return entries;
         }
 
-        public NetworkEntry[] GetCashedScanResults()
+        public NetworkEntry[] GetCachedScanResults()
         {
             NetworkEntry[] entries;
             lock (_locker)

@@ -15,7 +15,7 @@ namespace DockingManager
             {
                 if (IsNameFromCache)
                 {
-                    return _cashedName;
+                    return _cachedName;
                 }
                 if (NetworkEntries != null && NetworkEntries.Count > 0)
                 {
@@ -31,7 +31,7 @@ namespace DockingManager
             internal set
             {
                 IsNameFromCache = true;
-                _cashedName = value;
+                _cachedName = value;
             }
         }
 
@@ -82,7 +82,7 @@ namespace DockingManager
             }
         }
 
-        private string _cashedName;
+        private string _cachedName;
         private NetworkEntry _chosenNetworkEntry;
 
         public bool IsNameFromCache { get; private set; }

@@ -87,7 +87,7 @@ namespace DockingManager
         }
 
         private readonly LinkManager.LinkManager _linkManager = new LinkManager.LinkManager();
-        private readonly UsbOverIpManager.UsbOverIpManager _dockingManager = new UsbOverIpManager.UsbOverIpManager();
+        private readonly UsbOverIpManager.UsbOverIpManager _usbOverIpManager = new UsbOverIpManager.UsbOverIpManager();
         private readonly ProfileManager.ProfileManager _profileManager = new ProfileManager.ProfileManager();
 
         public DockingManager()
@@ -354,7 +354,7 @@ namespace DockingManager
                              ? dock.ChosenNetworkEntry.InterfaceId
                              : dock.NetworkEntries.First(e => e.IsConnected).InterfaceId;
                 var adapterInfo = GetAdapterIpInfo(id);
-                var devicesFromServer = Mapper.Map<UsbDevice[]>(_dockingManager.GetDevices(adapterInfo));
+                var devicesFromServer = Mapper.Map<UsbDevice[]>(_usbOverIpManager.GetDevices(adapterInfo));
                 if (devicesFromServer == null)
                     return res.ToArray();
 
@@ -553,7 +553,7 @@ namespace DockingManager
                 return new DockResult(DockError.NoUsbServerFound) { Dock = foundDock, InterfaceId = connectedEntry.InterfaceId };
             }
 
-            var server = _dockingManager.GetServer(adapter.DockIp);
+            var server = _usbOverIpManager.GetServer(adapter.DockIp);
             if (server == null || string.IsNullOrWhiteSpace(server.HostName))
             {
                 _managerTracer.WriteDebugLog("DockDevicesAsync failed with error NoUsbServerFound");
@@ -568,13 +568,13 @@ namespace DockingManager
                 foreach (var device in port)
                 {
                     _managerTracer.WriteDebugLog($"DockDevicesAsync - Connecting to device \"{device.DeviceName}\" at port \"{port.Key}\" <PortName={device.PortName}> <Status=0x{device.Status:x}> <UsbDeviceStatus={device.UsbDeviceStatus}>");
-                    var res = await _dockingManager.DockDeviceAsync(server, Mapper.Map<UsbOverIpManager.UsbDevice>(device));
+                    var res = await _usbOverIpManager.DockDeviceAsync(server, Mapper.Map<UsbOverIpManager.UsbDevice>(device));
                     var success = false;
                     // Check device status several times
                     var retries = retryCount;
                     do
                     {
-                        var connectedDevices = _dockingManager.GetDevices(server);
+                        var connectedDevices = _usbOverIpManager.GetDevices(server);
                         if (connectedDevices == null)
                         {
                             _managerTracer.WriteDebugLog($"DockDevicesAsync - Silex method SxuptpEnumDevices failed while checking device interface {device.DeviceName} connection result. Relying on the result of DockDeviceAsync(): {res.IsSuccessfull}");
@@ -728,7 +728,7 @@ namespace DockingManager
                 }
 
                 var adapter = await GetAdapterIpInfoAsync(foundDockInfo.ChosenNetworkEntry.InterfaceId);
-                var server = _dockingManager.GetServer(adapter?.DockIp);
+                var server = _usbOverIpManager.GetServer(adapter?.DockIp);
                 if (server != null)
                 {
                     _managerTracer.WriteDebugLog("UnDockAllAsync - Found USB Server: " + server.HostName);
@@ -756,7 +756,7 @@ namespace DockingManager
                         .ThenBy(d => d.PortName);
                     foreach (var device in query)
                     {
-                        var res = await _dockingManager.UnDockDeviceAsync(server, Mapper.Map<UsbOverIpManager.UsbDevice>(device));
+                        var res = await _usbOverIpManager.UnDockDeviceAsync(server, Mapper.Map<UsbOverIpManager.UsbDevice>(device));
                     }
                 }
                 else
@@ -805,7 +805,7 @@ namespace DockingManager
         public async Task<UsbDevice> UnDockFromDeviceAsync(DockStation dock, UsbDevice device)
         {
             var adapter = await GetAdapterIpInfoAsync(dock.ChosenNetworkEntry.InterfaceId);
-            var res = await _dockingManager.UnDockDeviceAsync(adapter, Mapper.Map<UsbOverIpManager.UsbDevice>(device));
+            var res = await _usbOverIpManager.UnDockDeviceAsync(adapter, Mapper.Map<UsbOverIpManager.UsbDevice>(device));
             return res ? device : null;
         }
 
@@ -923,7 +923,7 @@ namespace DockingManager
 
             _linkManager.Dispose();
             _profileManager.Dispose();
-            _dockingManager.Dispose();
+            _usbOverIpManager.Dispose();
         }
     }
 }

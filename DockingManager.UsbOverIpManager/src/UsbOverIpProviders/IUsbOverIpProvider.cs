@@ -14,8 +14,8 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders
         UsbServer GetServer(IPAddress server);
         bool ConnectDevice(IPAddress serverAddress, UsbDevice device);
         bool ConnectDevice(UsbServer server, UsbDevice device);
-        bool DisonnectDevice(IPAddress serverAddress, UsbDevice device);
-        bool DisonnectDevice(UsbServer server, UsbDevice device);
+        bool DisconnectDevice(IPAddress serverAddress, UsbDevice device);
+        bool DisconnectDevice(UsbServer server, UsbDevice device);
         
     }
 }

@@ -12,7 +12,7 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.Silex
         private static readonly object _lockSilexActivity = new object();
 
         private readonly Tracer _managerTracer;
-        private SilexWrapper _silexWraper;
+        private SilexWrapper _silexWrapper;
         private List<SXPSERVER> _curTargetServers;
         private SXUSBDEVICE[] _curTargetDevices;
 
@@ -23,7 +23,7 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.Silex
         public UsbOverIpProvider(Tracer managerTracer) : this()
         {
             _managerTracer = managerTracer;
-            _silexWraper    = new SilexWrapper();
+            _silexWrapper    = new SilexWrapper();
             _curTargetServers = new List<SXPSERVER>();
         }
 
@@ -123,7 +123,7 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.Silex
             int currentTry = 0;
             do
             {
-                var targetServerNullable = _silexWraper.GetDeviceServerInfo(serverIPAddress);
+                var targetServerNullable = _silexWrapper.GetDeviceServerInfo(serverIPAddress);
                 if (targetServerNullable != null)
                 {
                     targetServer = targetServerNullable.Value;
@@ -159,7 +159,7 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.Silex
             targetDevices = new SXUSBDEVICE[0];
             bool result = false;
 
-            var devices = _silexWraper.EnumDevices(targetServer.dwIp);
+            var devices = _silexWrapper.EnumDevices(targetServer.dwIp);
             if (devices != null)
             {
                 targetDevices = devices;
@@ -187,7 +187,7 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.Silex
                 {
                     _managerTracer.WriteDebugLog($"UsbOverIpProvider: Connect {targetDevice.Location},{targetDevice.PortName},{targetDevice.DeviceName}...");
 
-                    if (!_silexWraper.ConnectDevice(targetServer, targetDevice))
+                    if (!_silexWrapper.ConnectDevice(targetServer, targetDevice))
                     {
                         _managerTracer.WriteErrorLog($"UsbOverIpProvider: Failed connecting to {targetDevice.Location},{targetDevice.PortName},{targetDevice.DeviceName}!");
 
@@ -207,7 +207,7 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.Silex
                 return false;
             }
 
-            if (!_silexWraper.ConnectDevice(targetServer, (SXUSBDEVICE)device))
+            if (!_silexWrapper.ConnectDevice(targetServer, (SXUSBDEVICE)device))
             {
                 _managerTracer.WriteErrorLog($"UsbOverIpProvider.ConnectDevice: Failed connecting to {device.Location},{device.PortName},{device.DeviceName}!");
                 return false;
@@ -223,7 +223,7 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.Silex
                 return false;
             }
 
-            if (!_silexWraper.ConnectDevice((SXPSERVER)server, (SXUSBDEVICE)device))
+            if (!_silexWrapper.ConnectDevice((SXPSERVER)server, (SXUSBDEVICE)device))
             {
                 _managerTracer.WriteErrorLog($"UsbOverIpProvider.ConnectDevice: Failed connecting to {device.Location},{device.PortName},{device.DeviceName}!");
                 return false;
@@ -233,16 +233,16 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.Silex
         }
 
 
-        public bool DisonnectDevice(IPAddress serverAddress, UsbDevice device)
+        public bool DisconnectDevice(IPAddress serverAddress, UsbDevice device)
         {
             SXPSERVER targetServer;
             if (!getTargetServer(serverAddress.ToString(), out targetServer))
             {
-                _managerTracer.WriteErrorLog($"UsbOverIpProvider.DisonnectDevice: Failed to find server {serverAddress}!");
+                _managerTracer.WriteErrorLog($"UsbOverIpProvider.DisconnectDevice: Failed to find server {serverAddress}!");
                 return false;
             }
 
-            if (!_silexWraper.DisconnectDevice(targetServer, (SXUSBDEVICE)device))
+            if (!_silexWrapper.DisconnectDevice(targetServer, (SXUSBDEVICE)device))
             {
                 _managerTracer.WriteErrorLog($"UsbOverIpProvider.DisconnectDevice: Failed disconnecting from {device.Location},{device.PortName},{device.DeviceName}!");
                 return false;
@@ -251,15 +251,15 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.Silex
             return true;
         }
 
-        public bool DisonnectDevice(UsbServer server, UsbDevice device)
+        public bool DisconnectDevice(UsbServer server, UsbDevice device)
         {
             if (server == null)
             {
-                _managerTracer.WriteErrorLog($"UsbOverIpProvider.DisonnectDevice: No Usb Server provided");
+                _managerTracer.WriteErrorLog($"UsbOverIpProvider.DisconnectDevice: No Usb Server provided");
                 return false;
             }
 
-            if (!_silexWraper.DisconnectDevice((SXPSERVER)server, (SXUSBDEVICE)device))
+            if (!_silexWrapper.DisconnectDevice((SXPSERVER)server, (SXUSBDEVICE)device))
             {
                 _managerTracer.WriteErrorLog($"UsbOverIpProvider.DisconnectDevice: Failed disconnecting from {device.Location},{device.PortName},{device.DeviceName}!");
                 return false;
@@ -284,7 +284,7 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.Silex
                 {
                     _managerTracer.WriteDebugLog($"\tDisconnect: {targetDevice.Location},{targetDevice.PortName},{targetDevice.DeviceName}...");
 
-                    if (!_silexWraper.DisconnectDevice(targetServer, targetDevice))
+                    if (!_silexWrapper.DisconnectDevice(targetServer, targetDevice))
                     {
                         _managerTracer.WriteErrorLog($"Failed disconnecting to {targetDevice.Location},{targetDevice.PortName},{targetDevice.DeviceName}!");
 
@@ -306,15 +306,15 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.Silex
 
             uint dockIpAddress = BitConverter.ToUInt32(dockIp.GetAddressBytes(), 0);
 
-            SXUSBDEVICE[] sxDevices = _silexWraper.EnumDevices(dockIpAddress);
+            SXUSBDEVICE[] sxDevices = _silexWrapper.EnumDevices(dockIpAddress);
 
             if (sxDevices != null)
             {
                 return sxDevices.Select(d => new UsbDevice(d)
                 {
-                    UsbDeviceStatus = _silexWraper.GetDeviceStatus(targetServer, d),
+                    UsbDeviceStatus = _silexWrapper.GetDeviceStatus(targetServer, d),
                     ServerName      = targetServer.szHostName,
-                    InstanceId      = _silexWraper.GetDeviceInstance(dockIpAddress, d.Location)
+                    InstanceId      = _silexWrapper.GetDeviceInstance(dockIpAddress, d.Location)
                 })
                         .ToArray();
             }
@@ -324,13 +324,13 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.Silex
 
         public UsbDevice[] GetDevices(UsbServer server)
         {
-            var sxDevices = _silexWraper.EnumDevices(BitConverter.ToUInt32(server.IpAddress.GetAddressBytes(), 0));
+            var sxDevices = _silexWrapper.EnumDevices(BitConverter.ToUInt32(server.IpAddress.GetAddressBytes(), 0));
 
             if (sxDevices != null)
             {
                 return sxDevices.Select(d => new UsbDevice(d)
                 {
-                    UsbDeviceStatus = _silexWraper.GetDeviceStatus((SXPSERVER)server, d),
+                    UsbDeviceStatus = _silexWrapper.GetDeviceStatus((SXPSERVER)server, d),
                     ServerName = server.HostName
                 }).ToArray();
             }
@@ -340,7 +340,7 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.Silex
 
         public UsbServer[] GetServers()
         {
-            var sxServers = _silexWraper.EnumServers(null);
+            var sxServers = _silexWrapper.EnumServers(null);
 
             if (sxServers != null)
             {

@@ -133,7 +133,7 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.UsbRedirector
             throw new System.NotImplementedException();
         }
 
-        public bool DisonnectDevice(IPAddress serverAddress, UsbDevice device)
+        public bool DisconnectDevice(IPAddress serverAddress, UsbDevice device)
         {
             throw new System.NotImplementedException();
         }
@@ -148,7 +148,7 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.UsbRedirector
             throw new System.NotImplementedException();
         }
 
-        public bool DisonnectDevice(UsbServer server, UsbDevice device)
+        public bool DisconnectDevice(UsbServer server, UsbDevice device)
         {
             throw new System.NotImplementedException();
         }
