@@ -19,7 +19,7 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.Silex
         /// <summary>
         /// Silex server device type
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = SilexConstants.SXUPTP_HOSTNAME)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = SilexConstants.SXUPTP_MACHINE)]
         internal string szMachineType;
 
         /// <summary>
