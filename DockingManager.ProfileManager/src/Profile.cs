@@ -158,10 +158,9 @@ namespace DockingManager.ProfileManager
 
         public void ShallowCopy( Profile destination )
         {
-            var @this = this;
-            for ( var t = @this.GetType(); t != null; t = t.BaseType )
+            for ( var t = GetType(); t != null; t = t.BaseType )
             {
-                UpdateForType( t, @this, destination );
+                UpdateForType( t, this, destination );
             }
         }
 

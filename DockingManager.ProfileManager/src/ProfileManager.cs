@@ -368,11 +368,10 @@ namespace DockingManager.ProfileManager
                 var profile = GetManualConnectCandidate(dock);
                 if (profile == null)
                 {
-                    var cashedAutoConnect = connectAutomatically;
                     var newProfile = Update(dock);
-                    if (newProfile.IsEnabledAutoDock != cashedAutoConnect)
+                    if (newProfile.IsEnabledAutoDock != connectAutomatically)
                     {
-                        newProfile.IsEnabledAutoDock = cashedAutoConnect;
+                        newProfile.IsEnabledAutoDock = connectAutomatically;
                         Update(newProfile);
                     }
                     return;
@@ -395,11 +394,10 @@ namespace DockingManager.ProfileManager
                 var profile = GetManualConnectCandidate(dock);
                 if (profile == null)
                 {
-                    var cashedHotPlug = isEnabledHotPlug;
                     var newProfile = Update(dock);
-                    if (newProfile.IsEnabledHotPlug != cashedHotPlug)
+                    if (newProfile.IsEnabledHotPlug != isEnabledHotPlug)
                     {
-                        newProfile.IsEnabledHotPlug = cashedHotPlug;
+                        newProfile.IsEnabledHotPlug = isEnabledHotPlug;
                         Update(newProfile);
                     }
                     return;
@@ -422,11 +420,10 @@ namespace DockingManager.ProfileManager
                 var profile = GetManualConnectCandidate(dock);
                 if (profile == null)
                 {
-                    var cashedValue = isDocking;
                     var newProfile = Update(dock);
-                    if (newProfile.IsDocking != cashedValue)
+                    if (newProfile.IsDocking != isDocking)
                     {
-                        newProfile.IsDocking = cashedValue;
+                        newProfile.IsDocking = isDocking;
                         Update(newProfile);
                     }
                     return;
@@ -453,11 +450,10 @@ namespace DockingManager.ProfileManager
                 var profile = GetManualConnectCandidate(dock);
                 if (profile == null)
                 {
-                    var cashedValue = isUnDocking;
                     var newProfile = Update(dock);
-                    if (newProfile.IsUnDocking != cashedValue)
+                    if (newProfile.IsUnDocking != isUnDocking)
                     {
-                        newProfile.IsUnDocking = cashedValue;
+                        newProfile.IsUnDocking = isUnDocking;
                         Update(newProfile);
                     }
                     return;
@@ -652,8 +648,7 @@ namespace DockingManager.ProfileManager
         }
         private static int GetRank(ICollection<Profile> allProfiles)
         {
-            var result = allProfiles.Count > 0 ? allProfiles.Max(p => p.Rank) + 1 : 0;
-            return result;
+            return allProfiles.Count > 0 ? allProfiles.Max(p => p.Rank) + 1 : 0;
         }
 
         private static List<Profile> RenumberRanks(List<Profile> allProfiles)
@@ -766,12 +761,12 @@ namespace DockingManager.ProfileManager
             var existProfile = allProfiles.FirstOrDefault(p => p.Id.Equals(profile.Id));
             if (existProfile != null)
             {
-                var cashValue = existProfile.IsEnabledAutoDock;
+                var wasEnabledAutoDock = existProfile.IsEnabledAutoDock;
                 // NOTE: in case of logic change - check what needs to be copied.
                 profile.ShallowCopy(existProfile);
                 Profile.ApplyProfileRestrictions(profile);
 
-                if (existProfile.IsEnabledAutoDock != cashValue)
+                if (existProfile.IsEnabledAutoDock != wasEnabledAutoDock)
                     _managerTracer.WriteDebugLog(string.Format("Property 'IsEnabledAutoConnect' has changed to {0} for profile - SSID: '{1}', BSSID: '{2}'.",
                         existProfile.IsEnabledAutoDock, existProfile.DockName, existProfile.DockId));
             }

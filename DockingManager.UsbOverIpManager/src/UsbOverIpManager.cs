@@ -21,9 +21,6 @@ namespace DockingManager.UsbOverIpManager
             try
             {
                 this._usbOverIpProvider = UsbOverIpProviderFactory.GetUsbOverIpProvider(this._managerTracer);
-                string path = Environment.GetEnvironmentVariable("PATH");
-
-
                 if (this._usbOverIpProvider != null)
                 {
                     this._managerTracer.WriteDebugLog(String.Format("UsbOverIpManager is using {0}",

@@ -71,9 +71,7 @@ namespace DockingManager
                         list.Add(input);
                     }
                 }
-                var linesFromFile = list.ToArray();
-                list = null;
-                DevicesList = ParseDevicesList(linesFromFile);
+                DevicesList = ParseDevicesList(list.ToArray());
             }
             catch
             {

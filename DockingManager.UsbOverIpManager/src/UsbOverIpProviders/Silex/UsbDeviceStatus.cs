@@ -7,19 +7,19 @@ namespace DockingManager.UsbOverIpManager.UsbOverIpProviders.Silex
         /// <summary>
         /// Device can be connected
         /// </summary>
-        Connectable = (uint)1,
+        Connectable = 1,
         /// <summary>
         /// Device is connected
         /// </summary>
-        Connected = (uint)2,
+        Connected = 2,
         /// <summary>
         /// Device is in use
         /// </summary>
-        InUse = (uint)3,
+        InUse = 3,
         /// <summary>
         /// Device is not detected by Silex
         /// </summary>
-        NotDetected = (uint)4,
+        NotDetected = 4,
 
         /// <summary>
         /// Communication failure with Silex dock
