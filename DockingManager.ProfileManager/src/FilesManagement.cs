@@ -33,9 +33,7 @@ namespace DockingManager.ProfileManager
                     if ( !string.IsNullOrWhiteSpace( backupFileName ) && File.Exists( backupFileName ) )
                     {
                         File.Copy( backupFileName, filePath, true );
-                        var fileAccessControl = File.GetAccessControl( filePath );
-                        fileAccessControl.AddAccessRule( new FileSystemAccessRule( "Everyone", FileSystemRights.Modify, AccessControlType.Allow ) );
-                        File.SetAccessControl( filePath, fileAccessControl );
+                        GrantModifyToEveryone( filePath );
                     } else
                     {
                         return profiles;
@@ -44,6 +42,22 @@ namespace DockingManager.ProfileManager
 
                 profiles = DecryptAndDeserialize( filePath, CryptTransformDecryptor );
                 return profiles;
+            }
+        }
+
+        /// <summary>
+        /// Lets every user's process write the shared profiles file. File ACLs are Windows-only: Mono has none, so there is nothing to grant.
+        /// </summary>
+        private static void GrantModifyToEveryone( string filePath )
+        {
+            try
+            {
+                var fileAccessControl = File.GetAccessControl( filePath );
+                fileAccessControl.AddAccessRule( new FileSystemAccessRule( "Everyone", FileSystemRights.Modify, AccessControlType.Allow ) );
+                File.SetAccessControl( filePath, fileAccessControl );
+            }
+            catch (PlatformNotSupportedException)
+            {
             }
         }
 
@@ -90,9 +104,7 @@ namespace DockingManager.ProfileManager
 
                 File.Copy( tempFilePath, filepath );
 
-                var fileAccessControl = File.GetAccessControl( filepath );
-                fileAccessControl.AddAccessRule( new FileSystemAccessRule( "Everyone", FileSystemRights.Modify, AccessControlType.Allow ) );
-                File.SetAccessControl( filepath, fileAccessControl );
+                GrantModifyToEveryone( filepath );
             }
         }
 
@@ -118,13 +130,7 @@ namespace DockingManager.ProfileManager
                         succeeded = true;
                     }
 
-                    var fileAccessControl = File.GetAccessControl( filename );
-                    fileAccessControl.AddAccessRule( new FileSystemAccessRule( "Everyone", FileSystemRights.Modify, AccessControlType.Allow ) );
-                    File.SetAccessControl( filename, fileAccessControl );
-                }
-                catch (PlatformNotSupportedException)
-                {
-                    // granting Modify to Everyone is Windows-only; the file is written
+                    GrantModifyToEveryone( filename );
                 }
                 catch (Exception)
                 {
@@ -173,9 +179,7 @@ namespace DockingManager.ProfileManager
                         if ( !string.IsNullOrWhiteSpace( backupFileName ) && File.Exists( backupFileName ) )
                         {
                             File.Copy( backupFileName, filename, true );
-                            var fileAccessControl = File.GetAccessControl( filename );
-                            fileAccessControl.AddAccessRule( new FileSystemAccessRule( "Everyone", FileSystemRights.Modify, AccessControlType.Allow ) );
-                            File.SetAccessControl( filename, fileAccessControl );
+                            GrantModifyToEveryone( filename );
                             File.Delete( backupFileName );
                         } else
                         {

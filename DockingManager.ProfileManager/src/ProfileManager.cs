@@ -741,8 +741,7 @@ namespace DockingManager.ProfileManager
             catch (Exception e)
             {
                 _managerTracer.WriteErrorLog("Failed to Save profiles to file: " + e.Message);
-                // granting Modify to Everyone after the file is written is Windows-only
-                if (!(e is PlatformNotSupportedException)) throw;
+                throw;
             }
         }
 
