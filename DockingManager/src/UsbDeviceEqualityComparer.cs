@@ -7,17 +7,30 @@ namespace DockingManager
     {
         public bool Equals(UsbDevice x, UsbDevice y)
         {
-            if (string.IsNullOrWhiteSpace(x.PortName) || string.IsNullOrWhiteSpace(y.PortName) || 
-                !x.PortName.Contains(':') || !y.PortName.Contains(':'))
+            var xPort = GetPort(x);
+            var yPort = GetPort(y);
+            if (xPort == null || yPort == null)
             {
                 return false;
             }
-            return x.PortName.Substring(0, x.PortName.IndexOf(':')).Equals(y.PortName.Substring(0, y.PortName.IndexOf(':')));
+            return xPort.Equals(yPort);
         }
 
         public int GetHashCode(UsbDevice obj)
         {
-            return string.IsNullOrWhiteSpace(obj.PortName) || !obj.PortName.Contains(':') ? 0 : obj.PortName.Substring(0, obj.PortName.IndexOf(':')).GetHashCode();
+            return GetPort(obj)?.GetHashCode() ?? 0;
+        }
+
+        /// <summary>
+        /// The port part of the port name (before the ':' of the interface), or null without one.
+        /// </summary>
+        private static string GetPort(UsbDevice device)
+        {
+            if (string.IsNullOrWhiteSpace(device.PortName) || !device.PortName.Contains(':'))
+            {
+                return null;
+            }
+            return device.PortName.Substring(0, device.PortName.IndexOf(':'));
         }
     }
 }
